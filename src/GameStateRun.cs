@@ -93,6 +93,7 @@ public class GameStateRun : GameState
             Button runAbilityButton = uiSystem.GetRunAbilityButton();
             runAbilityButton.transform.GetChild(0).gameObject.SetActive(false);
             runAbilityButton.interactable = false;
+            unitSystem.UseRunAbility();
             // The cooldown starts from the full duration; UpdateAbilities ticks it down and turns
             // the button back on.
             m_runAbilityTimer = unitSystem.GetUnitRunAbilityCooldown();
@@ -108,6 +109,7 @@ public class GameStateRun : GameState
             Button healAbilityButton = uiSystem.GetHealAbilityButton();
             healAbilityButton.transform.GetChild(0).gameObject.SetActive(false);
             healAbilityButton.interactable = false; 
+            unitSystem.UseHealAbility();
             m_healAbilityTimer = unitSystem.GetUnitHealAbilityCooldown();
         }
     }

@@ -199,6 +199,7 @@ public class ShopSystem : SingletonBehaviour<ShopSystem>
         for (int i = 0; i < GetAvailableUnitTabsCount(); i++)
         {
             bool isSelected = i == unitTabIdx;
+            m_unitTabsButtons[i].GetComponent<AllianceIconTab>().Activate();
             m_unitTabs[i].SetActive(isSelected);
             m_unitTabsButtons[i].interactable = !isSelected;
         }

@@ -84,9 +84,7 @@ public class UISystem : SingletonBehaviour<UISystem>
     
     public TextMeshProUGUI GetAllianceUnitsCountText(EUnitAllianceType unitAllianceType)
     {
-        // Enum value n reads element n + 1, so the list needs one more entry than the highest
-        // value.
-        return m_allianceUnitsCounterTexts[(int) unitAllianceType + 1];
+        return m_allianceUnitsCounterTexts[(int) unitAllianceType];
     }
     
     [SerializeField] Button m_hypeShopButton;

@@ -1,0 +1,7 @@
+public enum EUnitAllianceType
+{
+    Human,
+    Defender,
+    Runner,
+    Tank
+}
