@@ -17,10 +17,8 @@ public class Ending : MonoBehaviour
         m_director.stopped += OnPlayableDirectorStopped;
         SingletonBehaviour<SoundSystem>.Instance?.PlayOurtoCinematicMusic();
         StartCoroutine(OutroResultMusicRoutine());
-        // TimeSpan's Minutes drops whole hours, so runs of an hour or longer show only the
-        // leftover minutes.
         System.TimeSpan t = System.TimeSpan.FromSeconds(CountersSystem.GameSeconds);
-        m_timeToReachAreaText.text = t.Minutes + " minutes " + t.Seconds + " seconds";
+        m_timeToReachAreaText.text = (int)t.TotalMinutes + " minutes " + t.Seconds + " seconds";
         m_humanDeathsText.text = CountersSystem.Deaths.ToString() + " deaths";
         m_hypeCreatedText.text = CountersSystem.HypeCreated.ToString() + " of billions followers <br>all over the galaxy";
     }

@@ -51,8 +51,8 @@ public class GameStateRun : GameState
         uiSystem.GetMetersStatusText()?.SetText("Running:");
         uiSystem.GetRunInputText().gameObject.SetActive(false);
         Button healAbilityButton = uiSystem.GetHealAbilityButton();
-        // Only abilities whose buttons are shown get a listener, and Exit removes listeners under
-        // the same activeInHierarchy check.
+        // Only abilities whose buttons are shown get a listener, and Exit removes it whatever the
+        // button's state.
         if (healAbilityButton.gameObject.activeInHierarchy)
         {
             SpriteState spriteState = healAbilityButton.spriteState;
@@ -219,10 +219,11 @@ public class GameStateRun : GameState
             healAbilityButton.spriteState = spriteState;
             healAbilityButton.interactable = false;
             healAbilityButton.transform.GetChild(0).gameObject.SetActive(false);
-            healAbilityButton.onClick.RemoveListener(OnHealAbilityButtonClicked);
         }
+        healAbilityButton.onClick.RemoveListener(OnHealAbilityButtonClicked);
         Button runAbilityButton = uiSystem.GetRunAbilityButton();
-        // Buttons still cooling down are already non-interactable, so this check skips them.
+        // Buttons still cooling down are already non-interactable, so this check skips them, but
+        // their listener is removed all the same.
         if (runAbilityButton.gameObject.activeInHierarchy && runAbilityButton.interactable)
         {
             SpriteState spriteState = runAbilityButton.spriteState;
@@ -230,8 +231,8 @@ public class GameStateRun : GameState
             runAbilityButton.spriteState = spriteState;
             runAbilityButton.interactable = false;
             runAbilityButton.transform.GetChild(0).gameObject.SetActive(false);
-            runAbilityButton.onClick.RemoveListener(OnRunAbilityButtonClicked);
         }
+        runAbilityButton.onClick.RemoveListener(OnRunAbilityButtonClicked);
         SingletonBehaviour<UnitSystem>.Instance?.Stop();
     }
 

@@ -24,8 +24,8 @@ public class RunTimer : MonoBehaviour
         if (!m_isStarted) return;
         // Scaled delta time, so the clock stops while the game is paused.
         m_timeInSeconds += Time.deltaTime;
-        // "mm" is the minutes component only, so 3725 s shows as "02:05".
-        m_timerText.text = TimeSpan.FromSeconds(m_timeInSeconds).ToString(@"mm\:ss", CultureInfo.InvariantCulture);
+        TimeSpan t = TimeSpan.FromSeconds(m_timeInSeconds);
+        m_timerText.text = ((int)t.TotalMinutes).ToString("00") + t.ToString(@"\:ss", CultureInfo.InvariantCulture);
     }
 
     public void SetFortpost(int fortpostIdx)
