@@ -13,6 +13,7 @@ public class SoundSystem : SingletonBehaviour<SoundSystem>
     [SerializeField] private AudioClip m_ourtoCinematicMusic;
     [SerializeField] private AudioClip m_ourtoResultMusic;
     private bool m_isEnding = false;
+    private Coroutine m_endingRoutine;
 
     private void Awake()
     {
@@ -62,8 +63,11 @@ public class SoundSystem : SingletonBehaviour<SoundSystem>
 
     public void PlayOurtoCinematicMusic()
     {
-        // This clears the fade-out lock so the ending music can play after SetEnding.
+        // This clears the fade-out lock and stops the fade so the ending music can play after
+        // SetEnding.
         m_isEnding = false;
+        if (m_endingRoutine != null)
+            StopCoroutine(m_endingRoutine);
         PlayMusicInternal(m_ourtoCinematicMusic);
         m_audioSource.volume = 1.0f;
         m_audioSource.loop = false;
@@ -92,7 +96,7 @@ public class SoundSystem : SingletonBehaviour<SoundSystem>
     public void SetEnding()
     {
         m_isEnding = true;
-        StartCoroutine(EndingRoutine());
+        m_endingRoutine = StartCoroutine(EndingRoutine());
     }
 
     private IEnumerator EndingRoutine()

@@ -228,10 +228,14 @@ public class JobTests
         Assert.Contains("cursor visible", screen);
         Assert.Contains("music Result at 0.7", Run("wait 58"));
         Assert.Contains("scene 0", Run("click Back", "wait 0.5"));
-        // Hours are not dropped: 3725 s reads 62 minutes.
+        // Hours are not dropped: 3725 s reads 62 minutes. The cinematic music stops a fade-out
+        // that is still running.
+        SingletonBehaviour<SoundSystem>.Instance.SetEnding();
         CountersSystem.GameSeconds = 3725;
         SceneManager.LoadScene(2);
-        Assert.Contains("Time: 62 minutes 5 seconds", Run("wait 11"));
+        screen = Run("wait 11");
+        Assert.Contains("Time: 62 minutes 5 seconds", screen);
+        Assert.Contains("music Cinematic at 1", screen);
     }
 
     [Fact]

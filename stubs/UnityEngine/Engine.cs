@@ -116,8 +116,10 @@ namespace UnityEngine
             var routine = new Routine { owner = owner, body = body };
             if (owner.gameObject.activeInHierarchy && Step(routine))
                 s_routines.Add(routine);
-            return new Coroutine();
+            return new Coroutine { routine = routine };
         }
+
+        internal static void StopCoroutine(Coroutine coroutine) => s_routines.RemoveAll(r => r == coroutine.routine);
 
         private static bool Step(Routine r)
         {
@@ -325,7 +327,7 @@ namespace UnityEngine
         }
     }
 
-    public class Coroutine { }
+    public class Coroutine { internal object routine; }
 
     public class WaitForSeconds
     {

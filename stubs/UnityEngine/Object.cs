@@ -127,6 +127,8 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName) =>
             StartCoroutine((IEnumerator)Engine.Method(GetType(), methodName).Invoke(this, null));
+
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
     }
 
     /// <summary>An asset: lives outside the scenes and gets no messages.</summary>
