@@ -15,7 +15,7 @@ public class Ending : MonoBehaviour
     private void Awake()
     {
         m_director.stopped += OnPlayableDirectorStopped;
-        SingletonBehaviour<SoundSystem>.Instance?.PlayOurtoCinematicMusic();
+        SingletonBehaviour<SoundSystem>.Instance?.PlayOutroCinematicMusic();
         StartCoroutine(OutroResultMusicRoutine());
         System.TimeSpan t = System.TimeSpan.FromSeconds(CountersSystem.GameSeconds);
         m_timeToReachAreaText.text = (int)t.TotalMinutes + " minutes " + t.Seconds + " seconds";
@@ -55,7 +55,7 @@ public class Ending : MonoBehaviour
     {
         // Result music starts 69 s after the cinematic starts, whatever the director's state.
         yield return new WaitForSeconds(69.0f);
-        SingletonBehaviour<SoundSystem>.Instance?.PlayOurtoResultMusic();
+        SingletonBehaviour<SoundSystem>.Instance?.PlayOutroResultMusic();
     }
 
     public void OnBackToMenu()

@@ -61,7 +61,7 @@ public class SoundSystem : SingletonBehaviour<SoundSystem>
         m_audioSource.volume = 0.4f;
     }
 
-    public void PlayOurtoCinematicMusic()
+    public void PlayOutroCinematicMusic()
     {
         // This clears the fade-out lock and stops the fade so the ending music can play after
         // SetEnding.
@@ -73,7 +73,7 @@ public class SoundSystem : SingletonBehaviour<SoundSystem>
         m_audioSource.loop = false;
     }
 
-    public void PlayOurtoResultMusic()
+    public void PlayOutroResultMusic()
     {
         PlayMusicInternal(m_ourtoResultMusic);
         m_audioSource.volume = 0.7f;
