@@ -40,7 +40,7 @@ public class CountersSystem : SingletonBehaviour<CountersSystem>
         return m_fortposts.Count;
     }
 
-    public void AcquireNextForpost()
+    public void AcquireNextFortpost()
     {
         m_currentFortpostIdx++;
     }

@@ -291,7 +291,7 @@ public class GameStateRun : GameState
         // fortpost and its meters are prepared here, and this state then exits.
         if(m_closestAliveUnit.transform.position.z > fortpostEnd.position.z)
         {
-            countersSystem.AcquireNextForpost();
+            countersSystem.AcquireNextFortpost();
             countersSystem.SetMeters(countersSystem.GetFortpost().GetStartMeters());
             SingletonBehaviour<UnitSystem>.Instance.AcquireNextFortpost();
             SingletonBehaviour<SoundSystem>.Instance?.PlayPreparationMusic();

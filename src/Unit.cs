@@ -158,7 +158,7 @@ public class Unit : MonoBehaviour
     /// <summary>
     /// The cooldown keeps going negative while idle. Only its sign is checked.
     /// </summary>
-    public void UpdateAblityCooldown()
+    public void UpdateAbilityCooldown()
     {
         m_abilityCooldownSec -= Time.deltaTime;
     }

@@ -133,7 +133,7 @@ public class UnitSystem : SingletonBehaviour<UnitSystem>
         if (!m_isRunning)
             return;
         foreach (Unit unit in GetAliveUnits())
-            unit.UpdateAblityCooldown();
+            unit.UpdateAbilityCooldown();
         if (m_runAbilityTimer > 0.0f)
         {
             m_runAbilityTimer -= Time.deltaTime;
