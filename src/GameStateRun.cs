@@ -299,10 +299,10 @@ public class GameStateRun : GameState
         }
         else
         {
-            float di = m_closestAliveUnit.transform.position.z - fortpostStart.position.z;
+            float distance = m_closestAliveUnit.transform.position.z - fortpostStart.position.z;
             // Meters equal the start meters plus the distance covered, rounded up. Max keeps the
             // counter from ever going down. Start 100 with 3.2 units covered gives 104.
-            int meters = Mathf.Max(fortpost.GetStartMeters() + Mathf.CeilToInt(di), countersSystem.GetMeters());
+            int meters = Mathf.Max(fortpost.GetStartMeters() + Mathf.CeilToInt(distance), countersSystem.GetMeters());
             countersSystem.SetMeters(meters);
         }
     }
