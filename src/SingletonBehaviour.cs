@@ -8,14 +8,14 @@ public abstract class SingletonBehaviour<T> : MonoBehaviour where T : MonoBehavi
     {
         get
         {
-            if (SingletonBehaviour<T>.ms_instance == null)
+            if (ms_instance == null)
             {
                 // Found lazily on first access. If none exists, this returns null and searches
                 // again on the next access.
-                SingletonBehaviour<T>.ms_instance = FindObjectOfType<T>();
+                ms_instance = FindObjectOfType<T>();
             }
 
-            return SingletonBehaviour<T>.ms_instance;
+            return ms_instance;
         }
     }
 
@@ -23,6 +23,6 @@ public abstract class SingletonBehaviour<T> : MonoBehaviour where T : MonoBehavi
     {
         // Clearing the cache forces a new search after the object is destroyed, such as on a scene
         // reload.
-        SingletonBehaviour<T>.ms_instance = null;
+        ms_instance = null;
     }
 }
